@@ -14,9 +14,7 @@ namespace DXApplication1.Tests
 {
     public class EffectTests
     {
-        /// <summary>
-        /// The stand-in camera's picture; STUB_CAMERA names it before Effect is first touched.
-        /// </summary>
+        // The stand-in camera's picture; STUB_CAMERA names it before Effect is first touched.
         static readonly Bitmap kamera = new Bitmap(640, 480);
 
         static EffectTests()
@@ -29,10 +27,8 @@ namespace DXApplication1.Tests
             Environment.SetEnvironmentVariable("STUB_CAMERA", yol);
         }
 
-        /// <summary>
-        /// Runs efekt while a timer hands the open forms to adim on each tick; a dialog still open
-        /// after 10 s, or after adim throws, is closed, so a broken job fails instead of hanging.
-        /// </summary>
+        // Runs efekt while a timer hands the open forms to adim on each tick; a dialog still open
+        // after 10 s, or after adim throws, is closed, so a broken job fails instead of hanging.
         static void Surdur(Action efekt, Action<Form[]> adim)
         {
             int tik = 0;
@@ -62,9 +58,7 @@ namespace DXApplication1.Tests
                 throw hata;
         }
 
-        /// <summary>
-        /// Raises a control's event as the user's input would, through its protected On... method.
-        /// </summary>
+        // Raises a control's event as the user's input would, through its protected On... method.
         static void Olay(Control c, string ad, EventArgs e)
         {
             typeof(Control).GetMethod("On" + ad, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
@@ -84,13 +78,10 @@ namespace DXApplication1.Tests
             });
             Assert.Equal("Merhaba", gorulen);
             Assert.True(arkaPlan.IsDisposed);
-            Assert.Empty(Application.OpenForms.Cast<Form>());
+            Assert.Equal(0, Application.OpenForms.Count);
 
-            Surdur(() => Effect.KarartmaEfekti(Effect.EfektTuru.Metin, 42), acik =>
-            {
-                throw new InvalidOperationException("a dialog was shown");
-            });
-            Assert.Empty(Application.OpenForms.Cast<Form>());
+            Surdur(() => Effect.KarartmaEfekti(Effect.EfektTuru.Metin, 42), acik => { throw new InvalidOperationException("a dialog was shown"); });
+            Assert.Equal(0, Application.OpenForms.Count);
         }
 
         [Fact]
@@ -108,7 +99,103 @@ namespace DXApplication1.Tests
             Assert.True(arkaPlan);
             Assert.Equal(FormBorderStyle.FixedDialog, girdi.FormBorderStyle);
             Assert.Equal(new Size(300, 120), girdi.Size);
-            Assert.Empty(Application.OpenForms.Cast<Form>());
+            Assert.Equal(0, Application.OpenForms.Count);
+        }
+
+        // True when the box holds a whole camera frame, not mono's InitialImage or ErrorImage.
+        static bool KareVar(PictureBox pb)
+        {
+            return pb.Image != null && pb.Image.Width == 640;
+        }
+
+        static void AyniBolge(Image resim, Rectangle bolge)
+        {
+            Bitmap bmp = (Bitmap)resim;
+            Assert.Equal(bolge.Size, bmp.Size);
+            for (int x = 0; x < bolge.Width; x++)
+                for (int y = 0; y < bolge.Height; y++)
+                    Assert.Equal(kamera.GetPixel(bolge.X + x, bolge.Y + y).ToArgb(), bmp.GetPixel(x, y).ToArgb());
+        }
+
+        [Fact]
+        public void Resim_DoubleClickCapturesRegionUnderRectangle_EscapeCapturesNothing()
+        {
+            bool durdu = false;
+            Surdur(() => Effect.KarartmaEfekti(Effect.EfektTuru.Resim), acik =>
+            {
+                PictureBox pb = WebCamRecorder.imgView;
+                if (!durdu && KareVar(pb))
+                {
+                    WebCamRecorder.device.Stop();
+                    durdu = true;
+                }
+                else if (durdu && KareVar(pb))
+                    Olay(pb, "DoubleClick", EventArgs.Empty);
+            });
+            AyniBolge(Effect.captured, new Rectangle(10, 10, 150, 170));
+            Assert.True(UserRect.imageCaptured);
+
+            Surdur(() => Effect.KarartmaEfekti(Effect.EfektTuru.Resim), acik => Olay(acik.Single(f => f.Modal), "KeyPress", new KeyPressEventArgs((char)27)));
+            Assert.Null(Effect.captured);
+            Assert.Equal(0, Application.OpenForms.Count);
+        }
+
+        [Fact]
+        public void WebCamRecorder_CaptureFrameReturnsCameraPicture()
+        {
+            PictureBox pb = new PictureBox();
+            WebCamRecorder.imgView = pb;
+            WebCamRecorder kayit = new WebCamRecorder();
+            kayit.StartRecord();
+            DateTime son = DateTime.Now.AddSeconds(10);
+            while (!KareVar(pb) && DateTime.Now < son)
+                Application.DoEvents();
+            WebCamRecorder.device.Stop();
+            while (!KareVar(pb) && DateTime.Now < son)
+                Application.DoEvents();
+            AyniBolge(kayit.CaptureFrame(), new Rectangle(0, 0, 640, 480));
+        }
+
+        [Fact]
+        public void NoCamera_DrawTextSaysSo()
+        {
+            string yol = Environment.GetEnvironmentVariable("STUB_CAMERA");
+            Environment.SetEnvironmentVariable("STUB_CAMERA", null);
+            try
+            {
+                new WebCamRecorder();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STUB_CAMERA", yol);
+            }
+            Assert.Equal("Sisteminiz de hiç bir\nvideo kayıt aygıtı\nbulunamadı", WebCamRecorder.drawText);
+        }
+
+        static void Surukle(PictureBox pb, int x1, int y1, int x2, int y2)
+        {
+            Olay(pb, "MouseDown", new MouseEventArgs(MouseButtons.Left, 1, x1, y1, 0));
+            Olay(pb, "MouseMove", new MouseEventArgs(MouseButtons.Left, 0, x2, y2, 0));
+            Olay(pb, "MouseUp", new MouseEventArgs(MouseButtons.Left, 1, x2, y2, 0));
+        }
+
+        [Fact]
+        public void UserRect_MovesResizesAndStaysInsideBox()
+        {
+            PictureBox pb = new PictureBox { Size = new Size(200, 100) };
+            UserRect r = new UserRect(new Rectangle(10, 10, 50, 40));
+            r.SetPictureBox(pb);
+            Surukle(pb, 30, 30, 50, 40);
+            Assert.Equal(new Rectangle(30, 20, 50, 40), r.rect);
+            Surukle(pb, 80, 60, 100, 70);
+            Assert.Equal(new Rectangle(30, 20, 70, 50), r.rect);
+            Surukle(pb, 100, 70, 500, 500);
+            Assert.Equal(new Rectangle(30, 20, 170, 80), r.rect);
+            Surukle(pb, 100, 50, 50, 50);
+            Assert.Equal(new Rectangle(0, 20, 170, 80), r.rect);
+            r.allowDeformingDuringMovement = true;
+            Surukle(pb, 100, 50, 50, 50);
+            Assert.Equal(new Rectangle(0, 20, 120, 80), r.rect);
         }
     }
 }
