@@ -13,7 +13,7 @@ namespace WebCam
         [STAThread]
         static void Main(string[] args)
         {
-            switch(args.Length > 0 ? args[0] : "")
+            switch(args[0])
             {
                 case "Metin":
                     Effect.KarartmaEfekti(Effect.EfektTuru.Metin, args[1]);
@@ -46,10 +46,6 @@ namespace WebCam
                     girdi.AcceptButton = ok;
                     Effect.KarartmaEfekti(Effect.EfektTuru.GirdiAl, null, girdi);
                     Console.WriteLine("Girilen: " + txt.Text);
-                    break;
-
-                default:
-                    Console.WriteLine("Kullanım: WebCam.exe Metin \"yazı\" | Resim dosya.png | GirdiAl");
                     break;
             }
         }
