@@ -19,6 +19,7 @@ namespace DXApplication1.Tests
 
         static EffectTests()
         {
+            Control.CheckForIllegalCrossThreadCalls = true;
             for (int x = 0; x < 640; x++)
                 for (int y = 0; y < 480; y++)
                     kamera.SetPixel(x, y, Color.FromArgb(x % 256, y % 256, x / 256 * 40 + y / 256 * 120));
@@ -102,7 +103,7 @@ namespace DXApplication1.Tests
             Assert.Equal(0, Application.OpenForms.Count);
         }
 
-        // True when the box holds a whole camera frame, not mono's InitialImage or ErrorImage.
+        // True when the box holds a whole camera frame.
         static bool KareVar(PictureBox pb)
         {
             return pb.Image != null && pb.Image.Width == 640;
@@ -144,6 +145,7 @@ namespace DXApplication1.Tests
         public void WebCamRecorder_CaptureFrameReturnsCameraPicture()
         {
             PictureBox pb = new PictureBox();
+            pb.CreateControl();
             WebCamRecorder.imgView = pb;
             WebCamRecorder kayit = new WebCamRecorder();
             kayit.StartRecord();

@@ -13,11 +13,6 @@ namespace DXApplication1
         public static string drawText = string.Empty;
         public static PictureBox imgView;
         FilterInfoCollection camList =  new FilterInfoCollection(FilterCategory.VideoInputDevice);
-        /// <summary>
-        /// Every instance creates its own temp file. Each frame overwrites it, and the finalizer
-        /// deletes it.
-        /// </summary>
-        string st = Path.GetTempFileName();
         public WebCamRecorder()
         {
             // The first listed camera is used whether one or several are found.
@@ -44,9 +39,11 @@ namespace DXApplication1
         {
         	try
         	{
-                // The frame goes through the temp file, and a failed frame is silently dropped.
-                eventArgs.Frame.Save(st);
-                imgView.LoadAsync(st);	
+                // The camera disposes its frame after this returns, so a copy is shown on imgView's
+                // own thread. A failed frame is silently dropped.
+                MemoryStream kare = new MemoryStream();
+                eventArgs.Frame.Save(kare, System.Drawing.Imaging.ImageFormat.Bmp);
+                imgView.BeginInvoke(new Action(() => imgView.Image = Image.FromStream(kare)));
         	}
         	catch (Exception)
         	{
@@ -75,11 +72,6 @@ namespace DXApplication1
             Image img = imgView.Image;
             StopRecord();
             return img;
-        }
-
-        ~WebCamRecorder()
-        {
-            File.Delete(st);
         }
     }
 }
