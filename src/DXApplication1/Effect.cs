@@ -32,9 +32,10 @@ namespace DXApplication1
             // about 47.4 px.
             var fnt = new System.Drawing.Font("Segoe UI",fntsize,System.Drawing.FontStyle.Bold,System.Drawing.GraphicsUnit.Pixel);
             var ms = grph.MeasureString(s, fnt);
-            // Places the label so its bottom-right corner meets the form's current Width and
-            // Height.
-            System.Drawing.Point pnt = new System.Drawing.Point(formBack.Width - ms.ToSize().Width,formBack.Height-ms.ToSize().Height);
+            grph.Dispose();
+            // Places the label so its bottom-right corner meets the screen's, which the maximized
+            // backdrop covers.
+            System.Drawing.Point pnt = new System.Drawing.Point(Screen.PrimaryScreen.Bounds.Width - ms.ToSize().Width,Screen.PrimaryScreen.Bounds.Height-ms.ToSize().Height);
             Label yukleniyor = new Label();
             yukleniyor.ForeColor = System.Drawing.Color.Tomato;
             yukleniyor.Text = s;
@@ -128,6 +129,10 @@ namespace DXApplication1
             {
                 yukleniyor.Visible = false;
                 frm.ShowDialog();
+            }
+            if(f==null)
+            {
+                frm.Dispose();
             }
 
             formBack.Close();
