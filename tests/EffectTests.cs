@@ -136,7 +136,7 @@ namespace DXApplication1.Tests
             AyniBolge(Effect.captured, new Rectangle(10, 10, 150, 170));
             Assert.True(UserRect.imageCaptured);
 
-            Surdur(() => Effect.KarartmaEfekti(Effect.EfektTuru.Resim), acik => Olay(acik.Single(f => f.Modal), "KeyPress", new KeyPressEventArgs((char)27)));
+            Surdur(() => Effect.KarartmaEfekti(Effect.EfektTuru.Resim), acik => Olay(acik.Single(f => f.Modal), "KeyPress", new KeyPressEventArgs((char)Keys.Escape)));
             Assert.Null(Effect.captured);
             Assert.Equal(0, Application.OpenForms.Count);
         }

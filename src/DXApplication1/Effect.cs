@@ -149,8 +149,7 @@ namespace DXApplication1
 
         private static void form_KeyPress(object sender,KeyPressEventArgs e)
         {   
-            // 27 is the Escape character code.
-            if(e.KeyChar == 27)//ESC
+            if(e.KeyChar == (char)Keys.Escape)//ESC
             {
                 recorder.StopRecord();
                 captured = null;
