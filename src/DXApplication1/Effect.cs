@@ -72,7 +72,7 @@ namespace DXApplication1
                         devam = false;
                     }
                     lbl.Dock = DockStyle.Fill;
-                    lbl.Click += (sender,s1) => frm.Close();
+                    lbl.Click += (sender,e) => frm.Close();
                     frm.Controls.Add(lbl);
                     break;
 
@@ -96,7 +96,7 @@ namespace DXApplication1
 
                     frm.KeyPress += new KeyPressEventHandler(form_KeyPress);
 
-                    pb.DoubleClick += (sender,s1) => {
+                    pb.DoubleClick += (sender,e) => {
                         // rectangle.rect is the source in pb.Image pixels, and the copy is as
                         // large as the rectangle.
                         captured = new System.Drawing.Bitmap(rectangle.rect.Width, rectangle.rect.Height);
